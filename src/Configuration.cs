@@ -51,6 +51,7 @@ namespace TeldaLin
             if (!init)
             {
                 Load();
+                quadConfigLoader.Init();
                 DontDestroyOnLoad(this);
                 UpdateAudioConfig();
                 UpdateGraphicsConfig();

@@ -92,6 +92,7 @@ namespace TeldaLin
         OnlineTimeRace,
         MultiPlayerRaceHost,
         MultiPlayerRaceJoin,
+        TrackPreview,
     }
 
     public enum CameraMode
