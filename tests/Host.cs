@@ -15,11 +15,15 @@ namespace TeldaLin.Tests
     {
         public static string Track { get { return Path.Combine(Application.dataPath, "Tracks", "Prebuilt", "EmptyLevel", "Loop.track"); } }
 
-        public static void Start(string apiUrl = "", string apiToken = "", string raceServerUrl = "")
+        /// <summary>
+        /// setUp gets the persistent folder before the game starts.
+        /// </summary>
+        public static void Start(string apiUrl = "", string apiToken = "", string raceServerUrl = "", Action<string> setUp = null)
         {
             Engine.Reset();
             Application.persistentDataPath = Directory.CreateTempSubdirectory("teldalin").FullName;
             Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
+            setUp?.Invoke(Application.persistentDataPath);
             Scenes.Start(apiUrl, apiToken, raceServerUrl);
             Assert.True(Scenes.RunUntil(() => !TrackLoader.instance.loading));
         }

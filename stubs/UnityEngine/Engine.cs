@@ -110,7 +110,7 @@ namespace UnityEngine
         /// </summary>
         public static void Quit()
         {
-            Broadcast("OnApplicationQuit");
+            Broadcast("OnApplicationQuit", false);
             foreach (GameObject go in all.Where(go => go.transform.parent == null).ToList())
             {
                 DestroyNow(go);
@@ -127,9 +127,9 @@ namespace UnityEngine
             return LiveObjects().SelectMany(go => go.components).OfType<Behaviour>().Where(c => !c.destroyed).ToList();
         }
 
-        static void Broadcast(string message)
+        static void Broadcast(string message, bool onlyStarted = true)
         {
-            foreach (Behaviour b in LiveBehaviours().Where(b => b.enabledState && b.started))
+            foreach (Behaviour b in LiveBehaviours().Where(b => b.enabledState && (b.started || !onlyStarted)))
             {
                 if (b.enabledState)
                 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using UnityEngine.Rendering;
@@ -101,9 +102,7 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json)
         {
-            T obj = (T)Activator.CreateInstance(typeof(T), true);
-            FromJsonOverwrite(json, obj);
-            return obj;
+            return JsonConvert.DeserializeObject<T>(json, settings);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -127,6 +126,19 @@ namespace UnityEngine
                         .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized));
                 }
                 return fields;
+            }
+
+            /// <summary>
+            /// Like Unity, a class without a parameterless constructor is made without calling one.
+            /// </summary>
+            protected override JsonObjectContract CreateObjectContract(Type objectType)
+            {
+                JsonObjectContract contract = base.CreateObjectContract(objectType);
+                if (!objectType.IsValueType && objectType.GetConstructor(Type.EmptyTypes) == null)
+                {
+                    contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+                }
+                return contract;
             }
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
