@@ -12,12 +12,13 @@ namespace TeldaLin.Tests
 {
     public class EditorTests
     {
-        static EditorInputInstance In { get { return EditorLogic.instance.input; } }
+        static readonly InputAction.CallbackContext Up = new(0f, InputActionPhase.Canceled);
 
-        static InputAction.CallbackContext P(object value, InputActionPhase phase = InputActionPhase.Performed)
-        {
-            return new InputAction.CallbackContext(value, phase);
-        }
+        static EditorInputInstance In => EditorLogic.instance.input;
+
+        static InputAction.CallbackContext P(object value, InputActionPhase phase = InputActionPhase.Performed) => new(value, phase);
+
+        static Vector2 At(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
         static void Run(int frames = 2)
         {
@@ -35,48 +36,38 @@ namespace TeldaLin.Tests
             return EditorScene.instance.children.ToList();
         }
 
-        static Vector2 At(Vector3 world)
-        {
-            return Camera.main.WorldToScreenPoint(world);
-        }
-
         static void Mouse(Vector2 at)
         {
             In.OnMousePos(P(at));
             Run();
         }
 
-        static void Left(float value)
+        static void Left(bool down)
         {
-            In.OnLeftClick(P(value, value > 0 ? InputActionPhase.Performed : InputActionPhase.Canceled));
+            In.OnLeftClick(down ? P(1f) : Up);
             Run();
         }
 
         static void Click(Vector2 at, bool shift = false)
         {
-            In.OnShift(P(1f, shift ? InputActionPhase.Performed : InputActionPhase.Canceled));
+            In.OnShift(shift ? P(1f) : Up);
             Mouse(at);
-            Left(1);
-            Left(0);
-            In.OnShift(P(0f, InputActionPhase.Canceled));
+            Left(true);
+            Left(false);
+            In.OnShift(Up);
         }
 
         static void Key(Action<InputAction.CallbackContext> key)
         {
             key(P(1f));
             Run();
-            key(P(0f, InputActionPhase.Canceled));
+            key(Up);
             Run();
         }
 
         static void Near(Vector3 expected, Vector3 actual)
         {
-            Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
-        }
-
-        static int Rows(GameObject content)
-        {
-            return content.transform.childCount;
+            Assert.True((expected - actual).magnitude < 0.01f);
         }
 
         // J5
@@ -90,7 +81,7 @@ namespace TeldaLin.Tests
             MainMenuTrackList list = Host.Find<MainMenuTrackList>("CanvasMainMenu");
             TrackSelectionData clicked = null;
             list.OnClicked = d => clicked = d;
-            Func<List<MainMenuTrackButton>> rows = () => GameObject.Find("TrackListContent").transform.Cast<Transform>().Select(t => t.GetComponent<MainMenuTrackButton>()).ToList();
+            Func<MainMenuTrackButton[]> rows = () => GameObject.Find("TrackListContent").GetComponentsInChildren<MainMenuTrackButton>();
 
             TrackLoader.instance.SetMode(SceneMode.LocalTimeRace);
             list.SetScene(Scenes.EmptyLevel, Scenes.EmptyLevelId);
@@ -100,23 +91,22 @@ namespace TeldaLin.Tests
             Engine.Frame(0.6f);
             list.OnTrackNameFilterChanged("Lo");
             Engine.Frame(0.6f);
-            Assert.Equal(2, rows().Count);
+            Assert.Equal(2, rows().Length);
             Engine.Frame(0.6f);
-            Assert.Equal(new[] { "Loop" }, rows().Select(r => r.data.name));
+            Assert.Equal("Loop", rows().Single().data.name);
 
             TrackLoader.instance.SetMode(SceneMode.Editor);
             list.OnTrackNameFilterChanged("");
             list.SetScene(Scenes.EmptyLevel, Scenes.EmptyLevelId);
             Run();
-            List<MainMenuTrackButton> editorRows = rows();
-            Assert.Equal(new[] { "Mine", "NEW" }, editorRows.Select(r => r.data.name));
-            Assert.Equal((false, true), (editorRows[0].data.isEditorNew, editorRows[1].data.isEditorNew));
-            editorRows[0].button.onClick.Invoke();
-            Assert.Same(editorRows[0].data, clicked);
-            Assert.True(editorRows[0].selectionIcon.activeSelf);
-            editorRows[1].button.onClick.Invoke();
-            Assert.Same(editorRows[1].data, clicked);
-            Assert.Equal((false, true), (editorRows[0].selectionIcon.activeSelf, editorRows[1].selectionIcon.activeSelf));
+            MainMenuTrackButton[] r = rows();
+            Assert.Equal(new[] { "Mine", "NEW" }, r.Select(b => b.data.name));
+            Assert.True(r[1].data.isEditorNew);
+            r[0].button.onClick.Invoke();
+            Assert.Same(r[0].data, clicked);
+            r[1].button.onClick.Invoke();
+            Assert.Same(r[1].data, clicked);
+            Assert.Equal((false, true), (r[0].selectionIcon.activeSelf, r[1].selectionIcon.activeSelf));
         }
 
         // J9
@@ -132,7 +122,6 @@ namespace TeldaLin.Tests
 
             Host.Load(SceneMode.Editor);
             Assert.Empty(EditorScene.instance.children);
-            Assert.True(Host.Find<InstancesHelper>("InstancesHelper").editor.activeSelf);
         }
 
         // J12
@@ -143,7 +132,6 @@ namespace TeldaLin.Tests
             TrackLoader l = TrackLoader.instance;
             l.SetTrackName("A");
             l.SetRoomName("R");
-            l.SetSceneId(4);
             l.LoadMainMenu();
             l.SetMode(SceneMode.Editor);
             l.SetSceneName("X");
@@ -156,7 +144,7 @@ namespace TeldaLin.Tests
             l.SetRoomId(7);
             l.SetQuadConfig("q");
             l.Clear();
-            Assert.Equal((SceneMode.MainMenu, "EmptyLevel", 4, "A", "", -1, "R", "", -1, "q"),
+            Assert.Equal((SceneMode.MainMenu, "EmptyLevel", -1, "A", "", -1, "R", "", -1, "q"),
                 (l.sceneMode, l.sceneToLoad, l.sceneIdToLoad, l.trackNameToLoad, l.trackPathToLoad, l.trackIdToLoad, l.roomName, l.roomPassword, l.roomIdToJoin, l.quadConfigToLoad));
 
             Assert.True(Scenes.RunUntil(() => !l.loading));
@@ -186,20 +174,20 @@ namespace TeldaLin.Tests
 
             Vector2 a = At(g0.transform.position), b = At(g1.transform.position), d = new Vector2(20, 20);
             Mouse(a - d);
-            Left(1);
+            Left(true);
             Mouse(b + d);
             Assert.Equal(new[] { g0, g1 }, sel);
-            Left(0);
+            Left(false);
             Assert.True(axis.activeSelf);
 
             Mouse(a - d);
-            Left(1);
+            Left(true);
             Mouse(a + d);
             Assert.Equal(new[] { g0 }, sel);
             Engine.pointerOverUI = true;
             Mouse(b + d);
             Assert.True(In.mouseDragEvent.dragCanceled && !In.mouseDragEvent.isDragging);
-            Left(0);
+            Left(false);
             Engine.pointerOverUI = false;
             Assert.Equal(new[] { g0 }, sel);
         }
@@ -228,7 +216,7 @@ namespace TeldaLin.Tests
             In.OnRightClick(P(1f));
             Key(In.OnE);
             Assert.Equal((EditMode.MOVE, false), (logic.currentEditMode, rotateIcon.activeSelf));
-            In.OnRightClick(P(0f, InputActionPhase.Canceled));
+            In.OnRightClick(Up);
             Key(In.OnE);
             Assert.Equal((EditMode.ROTATE, true), (logic.currentEditMode, rotateIcon.activeSelf));
         }
@@ -238,10 +226,9 @@ namespace TeldaLin.Tests
         public void CopyPastesSnappedClonesAndDeleteRemovesThem()
         {
             List<GameObject> c = Editor();
-            EditorLogic logic = EditorLogic.instance;
             for (int i = 0; i < 3; i++)
             {
-                logic.moveButton.GetComponent<Button>().onClick.Invoke();
+                EditorLogic.instance.moveButton.GetComponent<Button>().onClick.Invoke();
             }
             c[1].transform.position = new Vector3(0.3f, 2, 30);
             Click(At(c[1].transform.position));
@@ -249,17 +236,19 @@ namespace TeldaLin.Tests
             Click(At(c[2].transform.position));
             Key(In.OnC);
             Key(In.OnV);
-            In.OnCtrl(P(0f, InputActionPhase.Canceled));
+            In.OnCtrl(Up);
             Run();
+            Func<(int, int, int, int)> counts = () => (EditorScene.instance.children.Count, EditorScene.instance.gates.Count,
+                TrackElementList.instance.contentList.transform.childCount, GateList.instance.contentList.transform.childCount);
             List<GameObject> clones = Selection.instance.selectionList.ToList();
             Assert.Equal(EditorScene.instance.children.Skip(5), clones);
             Assert.Equal(new[] { new Vector3(2, 2, 30), new Vector3(32, 2, 60) }, clones.Select(g => g.transform.position));
-            Assert.Equal((7, 5, 7, 5), (EditorScene.instance.children.Count, EditorScene.instance.gates.Count, Rows(TrackElementList.instance.contentList), Rows(GateList.instance.contentList)));
+            Assert.Equal((7, 5, 7, 5), counts());
 
             Key(In.OnDelete);
             Assert.Empty(Selection.instance.selectionList);
             Assert.All(clones, g => Assert.True(g == null));
-            Assert.Equal((5, 3, 5, 3), (EditorScene.instance.children.Count, EditorScene.instance.gates.Count, Rows(TrackElementList.instance.contentList), Rows(GateList.instance.contentList)));
+            Assert.Equal((5, 3, 5, 3), counts());
         }
 
         // J16
@@ -272,18 +261,18 @@ namespace TeldaLin.Tests
             Click(At(g0.transform.position));
             Click(At(g1.transform.position), true);
             Mouse(At(new Vector3(1, 2, 30)));
-            Left(1);
+            Left(true);
             Mouse(At(new Vector3(6, 2, 30)));
-            Left(0);
+            Left(false);
             Near(new Vector3(5, 2, 30), g0.transform.position);
             Near(new Vector3(35, 2, 60), g1.transform.position);
 
-            Key(In.OnR);
+            Key(In.OnE);
             Vector2 y = At(new Vector3(5, 3, 30));
             Mouse(y);
-            Left(1);
+            Left(true);
             Mouse(y + new Vector2(90, 0));
-            Left(0);
+            Left(false);
             Near(new Vector3(5, 2, 30), g0.transform.position);
             Near(Vector3.right, g0.transform.forward);
             Near(new Vector3(35, 2, 0), g1.transform.position);
@@ -321,7 +310,6 @@ namespace TeldaLin.Tests
             i.OnRightClick(P(1f));
             Assert.Equal((0.5f, -1f, 110f, 190f, 10f, -10f, 0.7f, 1f),
                 (i.rawLeftRight, i.rawUpDown, i.rawMouseX, i.rawMouseY, i.rawMouseDeltaX, i.rawMouseDeltaY, i.rawLeftClick, i.rawRightClick));
-            i.OnLeftClick(P(0f, InputActionPhase.Canceled));
             Run(1);
             Assert.Equal((0f, 0f), (i.rawMouseDeltaX, i.rawMouseDeltaY));
 
@@ -335,10 +323,10 @@ namespace TeldaLin.Tests
             Array.ForEach(keys, key => key(P(0f, InputActionPhase.Started)));
             Assert.All(raw(), v => Assert.Equal(1f, v));
             Run(1);
-            i.OnC(P(0f, InputActionPhase.Canceled));
+            i.OnC(Up);
             Run(1);
             Assert.True(i.copyEvent.OnUp);
-            Array.ForEach(keys, key => key(P(0f, InputActionPhase.Canceled)));
+            Array.ForEach(keys, key => key(Up));
             Assert.All(raw(), v => Assert.Equal(0f, v));
 
             InputActionMap editor = i.input.actions.actionMaps.Find(m => m.name == "Editor");

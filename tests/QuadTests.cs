@@ -28,7 +28,9 @@ namespace TeldaLin.Tests
             QuadConfigLoader loader = Configuration.instance.quadConfigLoader;
             Assert.True(File.Exists(p + "/config/quad/vtx-slayer-one.json"));
             Assert.Same(loader.motorConfigs["fast"], loader.quadConfigs["mine"].motorConfig);
-            Assert.Equal(3300, loader.motorConfigs["generic 1606 3300kV motor"].motorKV);
+            MotorConfig builtIn = loader.motorConfigs["generic 1606 3300kV motor"];
+            Assert.True(builtIn.isBuildIn());
+            Assert.Equal(3300, builtIn.motorKV);
             Assert.False(loader.quadConfigs.ContainsKey("bad"));
             Assert.Equal(QuadConfigLoader.defaultQuadConfigName, loader.GetQuadConfig("no such quad").name);
             Assert.Equal(-1, loader.GetOnlineQuadConfigId("mine"));
@@ -51,14 +53,14 @@ namespace TeldaLin.Tests
         {
             Host.Start();
             Quad quad = UnityEngine.Object.Instantiate(TrackLoader.instance.quadPrefab).GetComponent<Quad>();
-            QuadConfig config = Config("six", 2500, 6);
+            QuadConfig config = Config("sixcell", 2500, 6);
             quad.Init(config);
 
             Assert.Equal(new float[] { 2500, 2500, 2500, 2500 }, Kv(quad));
             Assert.Equal(6, quad.betaflight.stateInit.quadBatCellCount);
             float mass = config.mass + 4 * config.motorConfig.mass + 4 * config.propellerConfig.mass + config.batteryConfig.mass;
             Assert.Equal(mass, quad.betaflight.stateInit.quadMass);
-            Assert.EndsWith("/config/quad/six.bin", Eeprom(quad));
+            Assert.EndsWith("/config/quad/sixcell.bin", Eeprom(quad));
             Assert.True(quad.betaflight.started);
 
             quad.ReloadConfig(Config("four", 1800, 4));
