@@ -21,6 +21,7 @@ namespace NativeWebSocket
         private readonly Uri uri;
         private readonly ClientWebSocket socket = new ClientWebSocket();
         private SynchronizationContext context;
+        private bool closing = false;
 
         public WebSocket(string url)
         {
@@ -65,8 +66,8 @@ namespace NativeWebSocket
                     WebSocketReceiveResult result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None).ConfigureAwait(false);
                     if (result.MessageType == WebSocketMessageType.Close)
                     {
-                        // The server closed first: answer its close frame.
-                        if (socket.State == System.Net.WebSockets.WebSocketState.CloseReceived)
+                        // Unless this is the answer to Close, the server closed first: answer it.
+                        if (!closing)
                         {
                             await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None).ConfigureAwait(false);
                         }
@@ -95,13 +96,15 @@ namespace NativeWebSocket
         }
 
         /// <summary>
-        /// Closes an open socket with the close handshake; a socket still connecting is aborted.
+        /// Starts the close handshake of an open socket (Connect's loop receives the server's
+        /// answer, so no second receive races it); a socket still connecting is aborted.
         /// </summary>
         public async Task Close()
         {
+            closing = true;
             if (socket.State == System.Net.WebSockets.WebSocketState.Open)
             {
-                await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+                await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
             }
             else
             {
