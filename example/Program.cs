@@ -8,7 +8,7 @@ namespace TeldaLin.Example
 {
     /// <summary>
     /// The start: does what Unity does for the game's scripts. Arguments choose what the menu
-    /// would: [mode] [track path or online track id] [quad config] [room], and the online
+    /// would: [mode] [track path or online track id] [quad config] [room name, or id to join], and the online
     /// settings --api URL, --token TOKEN, --race-server URL.
     /// </summary>
     public static class Program
@@ -73,13 +73,23 @@ namespace TeldaLin.Example
                 }
                 loader.SetTrackName(Path.GetFileNameWithoutExtension(track));
                 loader.SetQuadConfig(words.Count > 2 ? words[2] : QuadConfigLoader.defaultQuadConfigName);
-                loader.SetRoomName(words.Count > 3 ? words[3] : "");
+                string room = words.Count > 3 ? words[3] : "";
+                loader.SetRoomName(room);
+                if (int.TryParse(room, out int roomId))
+                {
+                    loader.SetRoomId(roomId);
+                }
                 loader.Load();
                 Scenes.RunUntil(() => !loader.loadingScreen.activeSelf);
                 Scenes.RunUntil(() => false, 10);
                 GameObject quad = GameObject.Find("InstancesHelper").GetComponent<InstancesHelper>().quad;
                 Console.WriteLine("Elements: " + EditorScene.instance.children.Count + ", gates: " + EditorScene.instance.gates.Count);
                 Console.WriteLine("Quad " + (quad.activeSelf ? "active" : "inactive") + " at " + quad.transform.position);
+                if (mode == SceneMode.MultiPlayerRaceHost || mode == SceneMode.MultiPlayerRaceJoin)
+                {
+                    Scenes.RunUntil(() => NetworkController.instance.mp.roomId != 0, 200);
+                    Console.WriteLine("Room: " + NetworkController.instance.mp.roomId);
+                }
             }
 
             Application.Quit();

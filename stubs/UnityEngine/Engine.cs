@@ -184,9 +184,9 @@ namespace UnityEngine
                 {
                     if (c.destroyed || !(c is MonoBehaviour b))
                     {
-                        if (c is Behaviour camera)
+                        if (c is Behaviour behaviour)
                         {
-                            camera.enabledState = camera.gameObject.live && camera.enabled;
+                            behaviour.enabledState = behaviour.gameObject.live && behaviour.enabled;
                         }
                         continue;
                     }

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 
 namespace TeldaLin.Server
 {
@@ -23,6 +24,7 @@ namespace TeldaLin.Server
         {
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
             builder.WebHost.UseKestrel(k => k.Listen(IPAddress.Loopback, new Uri(url).Port));
+            builder.Logging.SetMinimumLevel(LogLevel.Warning);
             WebApplication app = builder.Build();
             app.UseWebSockets();
 
