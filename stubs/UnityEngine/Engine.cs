@@ -131,10 +131,7 @@ namespace UnityEngine
         {
             foreach (Behaviour b in LiveBehaviours().Where(b => b.enabledState && (b.started || !onlyStarted)))
             {
-                if (b.enabledState)
-                {
-                    Send(b, message);
-                }
+                Send(b, message);
             }
         }
 
@@ -541,7 +538,6 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static double timeAsDouble { get; internal set; }
-        public static float time { get { return (float)timeAsDouble; } }
         public static int frameCount { get; internal set; }
     }
 }

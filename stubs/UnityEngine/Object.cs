@@ -213,11 +213,6 @@ namespace UnityEngine
                 .SelectMany(t => t.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
         }
 
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         /// <summary>
         /// Calls the named method on every MonoBehaviour of this object.
         /// </summary>
@@ -288,8 +283,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -300,11 +293,6 @@ namespace UnityEngine
             Engine.coroutines.Add(c);
             c.Step();
             return c;
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.coroutines.RemoveAll(c => c.owner == this);
         }
     }
 
