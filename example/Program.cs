@@ -8,8 +8,8 @@ namespace TeldaLin.Example
 {
     /// <summary>
     /// The start: does what Unity does for the game's scripts. Arguments choose what the menu
-    /// would: [mode] [track path or online track id] [quad config] [room name, or id to join], and the online
-    /// settings --api URL, --token TOKEN, --race-server URL.
+    /// would: [mode] [track path or online track id] [quad config] [room name, or id to join], or
+    /// MainMenu [the list's mode], and the online settings --api URL, --token TOKEN, --race-server URL.
     /// </summary>
     public static class Program
     {
@@ -42,9 +42,11 @@ namespace TeldaLin.Example
 
             if (mode == SceneMode.MainMenu)
             {
-                loader.SetMode(SceneMode.LocalTimeRace);
-                UnityEngine.Object.FindObjectOfType<MainMenuTrackList>().SetScene(Scenes.EmptyLevel, Scenes.EmptyLevelId);
-                Scenes.RunUntil(() => false, 60);
+                loader.SetMode(track != "" ? Enum.Parse<SceneMode>(track) : SceneMode.LocalTimeRace);
+                MainMenuTrackList list = UnityEngine.Object.FindObjectOfType<MainMenuTrackList>();
+                list.SetScene(Scenes.EmptyLevel, Scenes.EmptyLevelId);
+                Scenes.RunUntil(() => list.scrollContent.activeSelf);
+                Scenes.RunUntil(() => false, 2);
                 foreach (TextMeshProUGUI row in GameObject.Find("TrackListContent").GetComponentsInChildren<TextMeshProUGUI>())
                 {
                     Console.WriteLine("Track: " + row.text);

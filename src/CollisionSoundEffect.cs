@@ -24,7 +24,7 @@ public class CollisionSoundEffect : MonoBehaviour
             return;
 
         // An untagged collider counts as ground, so any surface without a tag plays ground sounds.
-        if(collision.collider.tag == "GrasGround" || collision.collider.tag == "")
+        if(collision.collider.tag == "GrasGround" || collision.collider.tag == "Untagged")
         {
             groundHit1Samples.PlayRandomSound();
 

@@ -12,6 +12,14 @@ namespace TeldaLin
         public TextMeshProUGUI rowPrefab;
 
         /// <summary>
+        /// The editor is switched on once its track is loaded, so the rows are built then.
+        /// </summary>
+        void OnEnable()
+        {
+            UpdateContents();
+        }
+
+        /// <summary>
         /// Rebuilds the rows from EditorScene's gates.
         /// </summary>
         public void UpdateContents()

@@ -8,7 +8,7 @@ namespace TeldaLin
 {
     /// <summary>
     /// The connection to the race server. Every message is binary: the first byte is the
-    /// MessageType, the rest its payload (protocol.md).
+    /// MessageType, the rest its payload.
     /// </summary>
     public class Multiplayer
     {

@@ -11,6 +11,14 @@ namespace TeldaLin
         public GameObject contentList;
         public TextMeshProUGUI rowPrefab;
 
+        /// <summary>
+        /// The editor is switched on once its track is loaded, so the rows are built then.
+        /// </summary>
+        void OnEnable()
+        {
+            UpdateContents();
+        }
+
         public void OnTrackElementAdded(GameObject go)
         {
             TextMeshProUGUI row = Instantiate(rowPrefab, contentList.transform);

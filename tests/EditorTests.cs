@@ -119,6 +119,7 @@ namespace TeldaLin.Tests
             Assert.Equal((true, false, false), (helper.editor.activeSelf, helper.race.activeSelf, helper.quad.activeSelf));
             Assert.Equal(new[] { "TrackStart", "Gate", "Gate", "Gate", "RepairGate" }, EditorScene.instance.children.Select(g => g.name));
             Assert.Equal(new Vector3(30, 2, 60), EditorScene.instance.gates[1].transform.position);
+            Assert.Equal((5, 3), (TrackElementList.instance.contentList.transform.childCount, GateList.instance.contentList.transform.childCount));
 
             Host.Load(SceneMode.Editor);
             Assert.Empty(EditorScene.instance.children);
@@ -171,6 +172,8 @@ namespace TeldaLin.Tests
             Click(new Vector2(20, 580));
             Assert.Empty(sel);
             Assert.False(axis.activeSelf);
+            Click(At(g0.transform.position));
+            Assert.Equal(new[] { g0 }, sel);
 
             Vector2 a = At(g0.transform.position), b = At(g1.transform.position), d = new Vector2(20, 20);
             Mouse(a - d);

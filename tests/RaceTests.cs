@@ -208,6 +208,7 @@ namespace TeldaLin.Tests
             Assert.Empty(Hit("GrasGround", 0.004f));
             Assert.Equal(new[] { "groundHit1Samples" }, Hit("GrasGround", 0.01f));
             Assert.Equal(new[] { "groundHit1Samples", "groundHit2Samples" }, Hit("GrasGround", 0.06f));
+            Assert.Equal(new[] { "groundHit1Samples" }, Hit("Untagged", 0.01f));
             Assert.Equal(new[] { "fabricHit1Samples" }, Hit("GateRag", 0.06f));
             Assert.Equal(new[] { "fabricHit1Samples", "fabricRip1Samples" }, Hit("GateRag", 0.2f));
             Assert.Equal(new[] { "pvcHit1Samples", "pvcHit2Samples" }, Hit("GatePvc", 0.06f));

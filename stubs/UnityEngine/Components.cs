@@ -54,11 +54,16 @@ namespace UnityEngine
         public Vector3 center;
 
         /// <summary>
-        /// Hits the shape when the ray enters it within maxDistance, in world units.
+        /// Hits the shape when the ray enters it within maxDistance, in world units; a disabled
+        /// collider, or one on an inactive object, is not hit.
         /// </summary>
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
+            if (!enabled || !gameObject.activeInHierarchy)
+            {
+                return false;
+            }
             Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
             Vector3 dir = transform.InverseTransformPoint(ray.origin + ray.direction) - center - origin;
             float t = Enter(origin, dir);

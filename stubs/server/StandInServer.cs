@@ -52,8 +52,9 @@ namespace TeldaLin.Server
                 return Ok(new { trackLeaderBoard = ghosts.OrderBy(g => g.Time).Skip(offset).Take(limit) });
             });
 
-            Dictionary<int, List<Peer>> rooms = new Dictionary<int, List<Peer>>();
-            int lastRoomId = 0, lastClientId = 0;
+            Dictionary<uint, List<Peer>> rooms = new Dictionary<uint, List<Peer>>();
+            uint lastRoomId = 0;
+            int lastClientId = 0;
             app.Map("/race", async context =>
             {
                 if (!context.WebSockets.IsWebSocketRequest)
@@ -132,7 +133,7 @@ namespace TeldaLin.Server
             return JsonSerializer.Deserialize<List<T>>(File.ReadAllText(file), Json);
         }
 
-        private static void Leave(Dictionary<int, List<Peer>> rooms, Peer peer)
+        private static void Leave(Dictionary<uint, List<Peer>> rooms, Peer peer)
         {
             if (rooms.TryGetValue(peer.RoomId, out List<Peer> room) && room.Remove(peer) && room.Count == 0)
             {
@@ -163,13 +164,13 @@ namespace TeldaLin.Server
 
         private sealed record Ghost(int GhostId, string NickName, double Time, double TimeLap1, double TimeLap2, double TimeLap3);
 
-        private sealed record Init(int Type, int RoomId);
+        private sealed record Init(int Type, uint RoomId);
 
         /// <summary>A connected socket; the gate keeps its sends from overlapping.</summary>
         private sealed class Peer
         {
             public WebSocket Socket;
-            public int RoomId;
+            public uint RoomId;
             private readonly SemaphoreSlim gate = new SemaphoreSlim(1, 1);
 
             /// <summary>Sends one binary message; null answers the client's close.</summary>
