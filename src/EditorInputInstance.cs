@@ -18,6 +18,7 @@ namespace TeldaLin
         public float rawMouseY;
         public float rawMouseDeltaX;
         public float rawMouseDeltaY;
+        bool mousePosRead = false;
         /// <summary>
         /// Click and scroll fields hold the raw analog value from the action; key fields below hold
         /// only 1 or 0 as set by ButtonAction.
@@ -180,12 +181,13 @@ namespace TeldaLin
         public void OnMousePos(InputAction.CallbackContext context)
         {
             // The delta is the change between two position callbacks, not per frame: two callbacks
-            // in one frame leave only the last step.
+            // in one frame leave only the last step. The first callback has no step.
             var oldX = rawMouseX;
             var oldY = rawMouseY;
             Vector2DAction(ref rawMouseX, ref rawMouseY, context);
-            rawMouseDeltaX = rawMouseX - oldX;
-            rawMouseDeltaY = rawMouseY - oldY;
+            rawMouseDeltaX = mousePosRead ? rawMouseX - oldX : 0;
+            rawMouseDeltaY = mousePosRead ? rawMouseY - oldY : 0;
+            mousePosRead = true;
         }
 
         void OnPostRender()

@@ -237,7 +237,7 @@ namespace TeldaLin
         public void OnCopySelection()
         {
             // Only references are stored; pasting clones them as they are at paste time, and
-            // deleting an original before pasting leaves a destroyed entry.
+            // originals deleted before pasting are skipped.
             copyList.Clear();
             foreach (GameObject go in selection.selectionList)
             {
@@ -257,6 +257,10 @@ namespace TeldaLin
             selection.ClearSelection();
             foreach (GameObject go in copyList)
             {
+                if (go == null)
+                {
+                    continue;
+                }
                 // move the thing a bit to see difference when pasting
                 Vector3 p = go.transform.position;
                 // Each clone shifts 2 units on x, then snaps: with snap 1, x 3.4 gives 5.4 and

@@ -30,7 +30,9 @@ namespace TeldaLin
 
         public void Open(int trackId)
         {
-            // Opening resets to the first page and clears entries left from an earlier track.
+            // Opening resets to the first page and clears entries left from an earlier track,
+            // and stops requests still running for it.
+            StopAllCoroutines();
             page = 0;
             onlineTrackId = trackId;
             ClearScrollRect();

@@ -34,6 +34,10 @@ namespace TeldaLin
         public int limit = 33;
 
         List<MainMenuTrackButton> listElements = new List<MainMenuTrackButton>();
+        /// <summary>
+        /// Counts list clears, so an online page that arrives after one is dropped.
+        /// </summary>
+        int listVersion = 0;
         bool filterChanged = false;
         double lastFilterUpdate = 0;
         /// <summary>
@@ -77,8 +81,11 @@ namespace TeldaLin
                     Directory.CreateDirectory(tDirectory);
                 }
                 // The filter is wrapped as "*filter*.track", so it matches anywhere in the name
-                // before the ending.
-                string[] tUserFiles = Directory.GetFiles(tDirectory, "*" + trackNameFilter + filePattern);
+                // before the ending. A filter holding a path separator or a character invalid in
+                // paths names no file.
+                bool tFilterIsName = trackNameFilter.IndexOfAny(Path.GetInvalidPathChars()) < 0 &&
+                    trackNameFilter.IndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) < 0;
+                string[] tUserFiles = tFilterIsName ? Directory.GetFiles(tDirectory, "*" + trackNameFilter + filePattern) : new string[0];
                 pathList.AddRange(tUserFiles);
 
                 if (TrackLoader.instance.sceneMode != SceneMode.Editor)
@@ -91,7 +98,7 @@ namespace TeldaLin
                         Debug.Log("Creating directory " + tPreinstalledDirectory);
                         Directory.CreateDirectory(tPreinstalledDirectory);
                     }
-                    string[] tPreinstalledFiles = Directory.GetFiles(tPreinstalledDirectory, "*" + trackNameFilter + filePattern);
+                    string[] tPreinstalledFiles = tFilterIsName ? Directory.GetFiles(tPreinstalledDirectory, "*" + trackNameFilter + filePattern) : new string[0];
                     pathList.AddRange(tPreinstalledFiles);
                 }
 
@@ -198,8 +205,9 @@ namespace TeldaLin
             {
                 if (NetworkController.instance.IsLoggedIn())
                 {
+                    int tVersion = listVersion;
                     WebApi.ApiTrackListResponse tListObj = await NetworkController.instance.GetTrackList(currentSceneId, -1, trackNameFilter, currentOffset, limit);
-                    if (tListObj.success && tListObj.data.tracks != null)
+                    if (tVersion == listVersion && tListObj.success && tListObj.data.tracks != null)
                     {
                         int counter = 0;
                         foreach (WebApi.ApiTrack t in tListObj.data.tracks)
@@ -242,6 +250,7 @@ namespace TeldaLin
         {
             // Resets paging so a new scene or filter starts from the first page.
             currentOffset = 0;
+            listVersion++;
             listElements.Clear();
             // Clear scrollContent of all buttons
             foreach (Transform t in scrollContent.transform)

@@ -144,8 +144,8 @@ namespace TeldaLin
 
         float RpmToFactor(float rpm)
         {
-            // Before any non-zero rpm arrives the max is 0 and this divides by zero.
-            return (rpm / rpmMax);
+            // Before any non-zero rpm arrives the max is 0 and the bars stay empty.
+            return rpmMax > 0.0f ? (rpm / rpmMax) : 0.0f;
         }
 
         string TempToString(float temp)

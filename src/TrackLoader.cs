@@ -85,7 +85,17 @@ namespace TeldaLin
             if (trackPathToLoad != "")
             {
                 Debug.Log(trackPathToLoad);
-                string trackData = File.ReadAllText(trackPathToLoad);
+                string trackData;
+                try
+                {
+                    trackData = File.ReadAllText(trackPathToLoad);
+                }
+                catch (IOException e)
+                {
+                    // A moved or deleted file loads no level, as a failed online request does.
+                    Debug.LogException(e);
+                    return;
+                }
 
                 EditorScene.LoadLevel(trackData, trackNameToLoad, trackIdToLoad, sceneIdToLoad, trackPathToLoad);
             }
@@ -374,10 +384,15 @@ namespace TeldaLin
         }
 
         /// <summary>
-        /// Load does not set loading, so the setters stay open until a load sets it.
+        /// Like LoadMainMenu, ignored while loading, and sets loading until the scene is prepared.
         /// </summary>
         public void Load()
         {
+            if (loading == true)
+            {
+                return;
+            }
+            loading = true;
             LoadScene(sceneToLoad);
         }
 

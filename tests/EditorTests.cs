@@ -252,6 +252,14 @@ namespace TeldaLin.Tests
             Assert.Empty(Selection.instance.selectionList);
             Assert.All(clones, g => Assert.True(g == null));
             Assert.Equal((5, 3, 5, 3), counts());
+
+            Click(At(c[1].transform.position));
+            Key(In.OnDelete);
+            In.OnCtrl(P(1f));
+            Key(In.OnV);
+            In.OnCtrl(Up);
+            Assert.Equal(new[] { new Vector3(32, 2, 60) }, Selection.instance.selectionList.Select(g => g.transform.position));
+            Assert.Equal((5, 3, 5, 3), counts());
         }
 
         // J16

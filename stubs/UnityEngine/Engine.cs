@@ -301,6 +301,10 @@ namespace UnityEngine
         /// </summary>
         internal static Object Clone(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
         {
+            if (original == null)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject root = CloneTree(source, null, map);

@@ -294,6 +294,15 @@ namespace UnityEngine
             c.Step();
             return c;
         }
+
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this).ToList())
+            {
+                c.done = true;
+                Engine.coroutines.Remove(c);
+            }
+        }
     }
 
     public class ScriptableObject : Object
