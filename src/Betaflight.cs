@@ -156,22 +156,22 @@ public class Betaflight
         Reserved3 = 8,
     }
 
-    [DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+    [DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
     public static extern void simitl_init(ref StateInit state);
 
-	[DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+	[DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
 	public static extern void simitl_reinit_physics(ref StateInit state);
 
-	[DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+	[DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
     public static extern void simitl_update(out StateInput state);
 
-	[DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+	[DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
 	public static extern StateOutput simitl_get_state();
 
-	[DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+	[DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
 	public static extern void simitl_command(CommandType cmd);
 
-	[DllImport("libSimITL.dll", CharSet = CharSet.Ansi, SetLastError = true)]
+	[DllImport(LibName, CharSet = CharSet.Ansi, SetLastError = true)]
     public static extern void simitl_stop();
 
     const string LibName = "libSimITL.dll";

@@ -143,7 +143,7 @@ namespace TeldaLin
 
             // This config is the fallback. Local races always use the chosen config; online modes
             // use it only when it has an online id.
-            QuadConfig quadConfig = Configuration.instance.quadConfigLoader.GetQuadConfig("vtx-slayer-one(4\")");
+            QuadConfig quadConfig = Configuration.instance.quadConfigLoader.GetQuadConfig(QuadConfigLoader.defaultQuadConfigName);
             if (sceneMode == SceneMode.LocalTimeRace)
             {
                 quadConfig = Configuration.instance.quadConfigLoader.GetQuadConfig(quadConfigToLoad);
