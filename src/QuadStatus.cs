@@ -138,7 +138,7 @@ namespace TeldaLin
 
         string RpmToString(float rpm)
         {
-            float value = (float)(rpm / 1000.0f);
+            float value = rpm / 1000.0f;
             return string.Format("{0:0.0}k", value);
         }
 
