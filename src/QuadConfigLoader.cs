@@ -308,14 +308,14 @@ public class QuadConfigLoader : MonoBehaviour
 
     public void UpdateQuad()
     {
-        GameObject helper2 = GameObject.Find("InstancesHelper");
-        if(helper2 == null)
+        GameObject helperObject = GameObject.Find("InstancesHelper");
+        if(helperObject == null)
         {
         	return;
         }
 
-        var script = helper2.GetComponent<InstancesHelper>();
-        GameObject quadObj = script.quad;
+        var instancesHelper = helperObject.GetComponent<InstancesHelper>();
+        GameObject quadObj = instancesHelper.quad;
         Quad quad = quadObj.GetComponent<Quad>();
         if(quad != null)
         {

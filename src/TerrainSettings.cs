@@ -8,22 +8,22 @@ namespace TeldaLin
     /// </summary>
     public class TerrainSettings : MonoBehaviour
     {
-        Terrain Terrain;
+        Terrain terrain;
 
         // Start is called before the first frame update
         void Start()
         {
-            Terrain = GetComponent<Terrain>();
+            terrain = GetComponent<Terrain>();
 
-            if (Terrain == null)
+            if (terrain == null)
             {
                 Debug.LogWarning("TerrainSettings: Could not find terrain!");
                 return;
             }
 
-            Terrain.detailObjectDensity = Configuration.instance.config.graphics.TerrainDetailDensity;
-            Terrain.detailObjectDistance = Configuration.instance.config.graphics.TerrainDetailDrawDistance;
-            Terrain.treeDistance = Configuration.instance.config.graphics.TerrainTreeDrawDistance;
+            terrain.detailObjectDensity = Configuration.instance.config.graphics.TerrainDetailDensity;
+            terrain.detailObjectDistance = Configuration.instance.config.graphics.TerrainDetailDrawDistance;
+            terrain.treeDistance = Configuration.instance.config.graphics.TerrainTreeDrawDistance;
         }
     }
 }
