@@ -193,7 +193,7 @@ namespace TeldaLin
         private async Task LoadOnlineTracks()
         {
             // The old "load more" row is removed first so the new page lands below the last track,
-            // not below it.
+            // not below the old row.
             if (loadMore != null)
             {
                 Destroy(loadMore);
