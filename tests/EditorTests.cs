@@ -70,7 +70,6 @@ namespace TeldaLin.Tests
             Assert.True((expected - actual).magnitude < 0.01f);
         }
 
-        // J5
         [Fact]
         public void MenuTrackListShowsFiltersAndSelectsTracks()
         {
@@ -109,7 +108,6 @@ namespace TeldaLin.Tests
             Assert.Equal((false, true), (r[0].selectionIcon.activeSelf, r[1].selectionIcon.activeSelf));
         }
 
-        // J9
         [Fact]
         public void EditorLoadsTheTrackOrAnEmptyScene()
         {
@@ -125,7 +123,6 @@ namespace TeldaLin.Tests
             Assert.Empty(EditorScene.instance.children);
         }
 
-        // J12
         [Fact]
         public void LoaderSettersWaitForTheLoadAndClearResets()
         {
@@ -156,7 +153,6 @@ namespace TeldaLin.Tests
                 (l.sceneMode, l.sceneToLoad, l.sceneIdToLoad, l.trackNameToLoad, l.trackPathToLoad, l.roomName, l.quadConfigToLoad));
         }
 
-        // J13
         [Fact]
         public void ClickShiftClickEmptyClickAndDragBoxSelect()
         {
@@ -195,7 +191,6 @@ namespace TeldaLin.Tests
             Assert.Equal(new[] { g0 }, sel);
         }
 
-        // J14
         [Fact]
         public void ToolButtonsAndKeysSwitchToolsAndCycleSnap()
         {
@@ -224,7 +219,6 @@ namespace TeldaLin.Tests
             Assert.Equal((EditMode.ROTATE, true), (logic.currentEditMode, rotateIcon.activeSelf));
         }
 
-        // J15
         [Fact]
         public void CopyPastesSnappedClonesAndDeleteRemovesThem()
         {
@@ -262,7 +256,6 @@ namespace TeldaLin.Tests
             Assert.Equal((5, 3, 5, 3), counts());
         }
 
-        // J16
         [Fact]
         public void HandleDragMovesAndRotatesTheSelectionAboutIt()
         {
@@ -289,7 +282,6 @@ namespace TeldaLin.Tests
             Near(new Vector3(35, 2, 0), g1.transform.position);
         }
 
-        // J17
         [Fact]
         public void GridsFollowCameraAndHandleAndExitLoadsTheMenu()
         {
@@ -308,7 +300,6 @@ namespace TeldaLin.Tests
             Assert.NotNull(GameObject.Find("CanvasMainMenu"));
         }
 
-        // J18
         [Fact]
         public void InputCallbacksReachRawValuesAndToggleOnlyTheEditorMap()
         {

@@ -11,7 +11,6 @@ namespace TeldaLin.Tests
 {
     public class MiscTests
     {
-        // J26
         [Fact]
         public void NetworkResultsRankByLapsThenTime()
         {
@@ -51,7 +50,6 @@ namespace TeldaLin.Tests
             Assert.Equal("2.00:20:000", rows[2].lap2TimeText.text);
         }
 
-        // J28
         [Fact]
         public void VersionTextAndScrollContentFitter()
         {
@@ -72,7 +70,6 @@ namespace TeldaLin.Tests
             Assert.Equal(800, fitter.scrollContent.GetComponent<RectTransform>().rect.height);
         }
 
-        // J29
         [Fact]
         public void SceneSerializerWritesEachSceneAsset()
         {
@@ -92,7 +89,6 @@ namespace TeldaLin.Tests
             Assert.Equal(new Vector3(1, 2, 3), data.assets[0].position);
         }
 
-        // J30
         [Fact]
         public void NativeEndPointReadsIPv4AndIPv6()
         {

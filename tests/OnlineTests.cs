@@ -48,7 +48,6 @@ namespace TeldaLin.Tests
             return list.scrollContent.GetComponentsInChildren<MainMenuTrackButton>().Where(r => r.data != null).ToArray();
         }
 
-        // J6
         [Fact]
         public void OnlineTrackListLoadsPagesAndMore()
         {
@@ -67,7 +66,6 @@ namespace TeldaLin.Tests
             Assert.Empty(OnlineRows());
         }
 
-        // J7
         [Fact]
         public void LeaderBoardPagesFormatsAndSelectsGhosts()
         {
@@ -104,7 +102,6 @@ namespace TeldaLin.Tests
             return mp;
         }
 
-        // J10
         [Fact]
         public void OnlineRaceLoadsConnectsAndMenuDisconnects()
         {
@@ -119,7 +116,6 @@ namespace TeldaLin.Tests
             Assert.False(Scenes.RunUntil(() => UnityEngine.Object.FindObjectOfType<Chat>().chatString != "", 200));
         }
 
-        // J25
         [Fact]
         public void ChatSendsReceivesBadgesKeepsTailAndScrolls()
         {

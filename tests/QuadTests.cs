@@ -10,7 +10,6 @@ namespace TeldaLin.Tests
 {
     public class QuadTests
     {
-        // J3
         [Fact]
         public void CatalogueJoinsUserFilesToTheBuiltIns()
         {
@@ -47,7 +46,6 @@ namespace TeldaLin.Tests
             Assert.Equal(2000, Kv(quad)[0]);
         }
 
-        // J4
         [Fact]
         public void QuadRunsTheFirmwareWithItsConfig()
         {
@@ -74,7 +72,6 @@ namespace TeldaLin.Tests
             Assert.False(quad.betaflight.started);
         }
 
-        // J24
         [Fact]
         public void GhostReplaysBetweenRecordedSamples()
         {
@@ -112,7 +109,6 @@ namespace TeldaLin.Tests
             Assert.Same(last, ghost.samples.Single());
         }
 
-        // J27
         [Fact]
         public void PreviewShowsTheQuadModelAndSpinsItsMotors()
         {

@@ -9,7 +9,6 @@ namespace TeldaLin.Tests
 {
     public class RaceTests
     {
-        // J8
         [Fact]
         public void LocalRaceLoadsTheTrackIntoARace()
         {
@@ -33,7 +32,6 @@ namespace TeldaLin.Tests
             Assert.Equal(quad.GetComponentInChildren<SphereCollider>(), rag.sphereColliders.Single().first);
         }
 
-        // J11
         [Fact]
         public void TrackPreviewFramesTheTrack()
         {
@@ -49,7 +47,6 @@ namespace TeldaLin.Tests
             Assert.Equal((new Vector3(30, 0, 30) - cam.position).normalized, cam.forward);
         }
 
-        // J19
         [Fact]
         public void GatesCountPassesAndShowTheCurrentGate()
         {
@@ -79,7 +76,6 @@ namespace TeldaLin.Tests
             Assert.True(repair.passAudioSource.isPlaying);
         }
 
-        // J20
         [Fact]
         public void LapTableShowsDeltasToTheBestOfEachLap()
         {
@@ -117,7 +113,6 @@ namespace TeldaLin.Tests
             return go;
         }
 
-        // J21
         [Fact]
         public void CountdownFinishPanelsAndStartProtection()
         {
@@ -159,7 +154,6 @@ namespace TeldaLin.Tests
             Assert.False(protection.failed);
         }
 
-        // J22
         [Fact]
         public void QuadStatusAndGateIconHud()
         {
@@ -200,7 +194,6 @@ namespace TeldaLin.Tests
             Assert.Equal(0.1f, fpv.WorldToViewportPoint(hud.gateIconHud.transform.position).y, 3);
         }
 
-        // J23
         [Fact]
         public void CollisionsPlayTheirSurfaceSounds()
         {

@@ -11,7 +11,6 @@ namespace TeldaLin.Tests
 {
     public class SettingsTests
     {
-        // J1
         [Fact]
         public void SettingsLoadApplyAndSave()
         {
@@ -43,7 +42,6 @@ namespace TeldaLin.Tests
             }
         }
 
-        // J2
         [Fact]
         public void MenuFpsAndTerrainFollowTheSettings()
         {
