@@ -207,8 +207,7 @@ namespace TeldaLin
         {
             // Pretty Print
             // According to https://docs.unity3d.com/ScriptReference/JsonUtility.ToJson.html
-            string json = JsonUtility.ToJson(config, true);
-            return json;
+            return JsonUtility.ToJson(config, true);
         }
 
         /// <summary>

@@ -141,8 +141,7 @@ namespace TeldaLin
 
         private string FormatPos(int index)
         {
-            string posStr = (index + 1).ToString() + ".";
-            return posStr;
+            return (index + 1).ToString() + ".";
         }
 
         private string FormatNick(string nick)
