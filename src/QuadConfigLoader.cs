@@ -235,7 +235,7 @@ public class QuadConfigLoader : MonoBehaviour
             QuadConfig quad = new QuadConfig();
             if (!JsonFileStorage.Load(ref quad, file))
             {
-                Debug.LogWarning($"QuadConfigLoader: failed quad loading: " + file);
+                Debug.LogWarning("QuadConfigLoader: failed quad loading: " + file);
                 continue;
             }
 
